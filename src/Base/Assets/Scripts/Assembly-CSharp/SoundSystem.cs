@@ -79,7 +79,6 @@ public class SoundSystem : MonoBehaviour {
 			if (Physics.Raycast(r, out hit)) {
 				if (f.collider == hit.collider || (f.transform.parent != null && hit.collider == f.transform.parent.collider)) {
 					aMFlashers.Add(f);
-					break;
 				}
 			}
 		}
