@@ -133,9 +133,9 @@ namespace UnityEngine {
 			var direction = ray.direction * (1f / length);
 			foreach (Collider c in Object.FindObjectsOfType(typeof(Collider))) {
 				var to = c.transform.position - ray.origin;
-				float radius = c.transform.localScale.x / 2f, along = Vector3.Dot(to, direction);
-				float entry = along - (float)Math.Sqrt(radius * radius - Vector3.Dot(to, to) + along * along);
-				if (c.enabled && Vector3.Dot(to, to) > radius * radius && along > 0f && entry < nearest) {
+				float radius = c.transform.localScale.x / 2f, along = Vector3.Dot(to, direction), outside = Vector3.Dot(to, to) - radius * radius;
+				float entry = along - (float)Math.Sqrt(along * along - outside);
+				if (c.enabled && outside > 0f && along > 0f && entry < nearest) {
 					nearest = entry;
 					hit.collider = c;
 				}
