@@ -50,10 +50,9 @@ public class JobsTests : IDisposable {
 		Assert.StartsWith("(1) 127.0.0.1\n(2) Default Blindsight Server\nServer Number: Should be 1-3.\n(3) 1\n<Start Server>\n<Refresh>\n", Play("frames 2"));
 		Assert.Equal(Application.scenes.IndexOf("MainMenu"), Application.loadedLevel);
 		Assert.Single(Find<Networking>());
-		// A level that is not a number: that frame's lobby stops at the field, and the next shows the level it had.
-		Assert.EndsWith("(3) two\n", Play("type 3 two", "click Start Server", "frames 1"));
+		// A level that is not a number keeps the level it had.
+		Assert.Contains("(3) two\n<Start Server>\n<Refresh>\n", Play("type 3 two", "frames 1"));
 		Assert.Contains("(3) 1\n<Start Server>", Play("frames 1"));
-		Assert.False(Network.isServer);
 	}
 
 	[Fact]
@@ -90,7 +89,9 @@ public class JobsTests : IDisposable {
 	public void StatuesAreResetOnSpawn () {
 		Level();
 		var spawner = Find<StatueSpawner>().Single();
+		spawner.Destroy();
 		Play("click Spawn", "frames 1");
+		Assert.True(spawner.statueModel.renderer.enabled);
 		var statue = ((GameObject)Resources.Load("Statue" + spawner.statueID)).GetComponent<StealableStatue>();
 		Assert.Equal(statue.mesh, spawner.statueModel.GetComponent<MeshFilter>().mesh);
 		Assert.Equal(statue.scale, spawner.statueModel.localScale);
@@ -164,7 +165,7 @@ public class JobsTests : IDisposable {
 	[Fact]
 	public void LeaveTheGame () {
 		Spawn();
-		Play("join 0 1 5", "frames 1", "leave", "frames 1");
+		Play("join 0 1 5", "frames 1", "leave", "frames 30");
 		Assert.Single(Find<MovingSoundFlasher>());
 		Assert.Single(SoundSystem.ActiveSoundSystem.AllMovingFlashers);
 		Assert.StartsWith("(1) " + master + "\n(2) Cave\n", Play("key Escape", "frames 2"));

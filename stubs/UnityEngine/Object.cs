@@ -36,9 +36,10 @@ namespace UnityEngine {
 			return copy;
 		}
 
+		// The object goes at the end of the frame.
 		public static void Destroy (Object obj) {
 			var go = (GameObject)obj;
-			Engine.objects.Remove(go);
+			Engine.doomed.Add(go);
 			foreach (var child in go.transform.children) {
 				Destroy(child.gameObject);
 			}
@@ -248,7 +249,7 @@ namespace UnityEngine {
 
 	// The stand-in's own part: what the Unity player does around the scripts.
 	public static class Engine {
-		internal static List<GameObject> objects = new List<GameObject>();
+		internal static List<GameObject> objects = new List<GameObject>(), doomed = new List<GameObject>();
 		internal static HashSet<GameObject> kept = new HashSet<GameObject>();
 
 		// A fresh game: no objects, scenes, prefabs, input or network.
@@ -278,6 +279,8 @@ namespace UnityEngine {
 			GUILayout.Begin();
 			Each(scripts, "OnGUI");
 			EndInput();
+			objects.RemoveAll(doomed.Contains);
+			doomed.Clear();
 		}
 
 		// Start runs once, before a script's first other message.

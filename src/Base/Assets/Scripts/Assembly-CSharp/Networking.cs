@@ -32,13 +32,15 @@ public class Networking : MonoBehaviour {
 			serverIP = GUILayout.TextArea(serverIP);
 			serverName = GUILayout.TextField(serverName);
 			GUILayout.Label("Server Number: Should be 1-3.");
-			serverLevel = System.Convert.ToInt32(GUILayout.TextField(serverLevel.ToString()));
+			int level;
+			if (int.TryParse(GUILayout.TextField(serverLevel.ToString()), out level))
+				serverLevel = level;
 			if (GUILayout.Button("Start Server"))
 			{
 				MasterServer.ipAddress = serverIP;
 				Network.InitializeServer(32, 25002, !Network.HavePublicAddress());				
 				MasterServer.RegisterHost("Blindsight", serverName, "GGJ14. Fear the darkness.");
-				networkView.RPC("RPCSyncLevel", RPCMode.Others, serverLevel);
+				networkView.RPC("RPCSyncLevel", RPCMode.OthersBuffered, serverLevel);
 			}
 			
 			if (GUILayout.Button("Refresh"))

@@ -47,6 +47,7 @@ public class SoundSystem : MonoBehaviour {
 	}
 
 	[RPC] void RPCPulse (Vector3 position, float speedOfSound, float volume, float pulseWidth, Vector3 color, NetworkMessageInfo info) {
+		ScanForMovingFlashers();
 		SoundProbe nearestProbe = FindNearestProbe(position);
 
 		foreach (var r in nearestProbe.AllValidFlashers) {
@@ -61,6 +62,7 @@ public class SoundSystem : MonoBehaviour {
 	}
 
 	[RPC] void RPCPulseUniversal (Vector3 position, float speedOfSound, float volume, float pulseWidth, Vector3 color, NetworkMessageInfo info) {
+		ScanForMovingFlashers();
 		foreach (var r in AllFlashers) {
 			r.AddHit(Vector3.Distance(r.transform.position, position), speedOfSound, volume, pulseWidth, new Color(color.x, color.y, color.z, 1f)); 
 		}

@@ -28,6 +28,7 @@ public class StatueSpawner : MonoBehaviour {
 
 	[RPC] void RPCSyncID (int id, Quaternion rotation, NetworkMessageInfo info) {
 		collider.enabled = true;
+		statueModel.renderer.enabled = true;
 		GameObject tempObject = Instantiate(Resources.Load(allStatues[id]), transform.position, Quaternion.identity) as GameObject;
 		tempObject.transform.position += tempObject.GetComponent<StealableStatue>().offset;
 		statueModel.transform.position = tempObject.transform.position;
