@@ -56,8 +56,7 @@ public class Networking : MonoBehaviour {
 				var name = element.gameName + " " + element.connectedPlayers + " / " + element.playerLimit;
 				GUILayout.Label(name);
 				GUILayout.Space(5);
-				string hostInfo;
-				hostInfo = "[";
+				string hostInfo = "[";
 				foreach (var host in element.ip)
 					hostInfo = hostInfo + host + ":" + element.port + " ";
 				hostInfo = hostInfo + "]";

@@ -36,7 +36,7 @@ public class StatueSpawner : MonoBehaviour {
 		statueModel.GetComponent<MeshFilter>().mesh = tempObject.GetComponent<StealableStatue>().mesh;
 		statueModel.renderer.material = tempObject.GetComponent<StealableStatue>().material;
 		statueID = tempObject.GetComponent<StealableStatue>().statueID;
-		Destroy(tempObject.gameObject);
+		Destroy(tempObject);
 		transform.rotation = rotation;
 	}
 };
