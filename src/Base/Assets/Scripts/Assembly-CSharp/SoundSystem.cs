@@ -72,7 +72,7 @@ public class SoundSystem : MonoBehaviour {
 	}
 
 	List<MovingSoundFlasher> FlashersVisibleFromPosition (Vector3 position) {
-		List<MovingSoundFlasher> aMFlashers = new List<MovingSoundFlasher>();
+		List<MovingSoundFlasher> visibleFlashers = new List<MovingSoundFlasher>();
 		foreach (var f in AllMovingFlashers) {
 			RaycastHit hit;
 			Ray r = new Ray();
@@ -80,10 +80,10 @@ public class SoundSystem : MonoBehaviour {
 			r.direction = f.transform.position - position;
 			if (Physics.Raycast(r, out hit)) {
 				if (f.collider == hit.collider || (f.transform.parent != null && hit.collider == f.transform.parent.collider)) {
-					aMFlashers.Add(f);
+					visibleFlashers.Add(f);
 				}
 			}
 		}
-		return aMFlashers;
+		return visibleFlashers;
 	}
 };
