@@ -6,11 +6,11 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // Each test plays a fresh game through the start. The engine's state is static: one class, one test at a time.
-public class JobsTests : IDisposable {
+public class GameTests : IDisposable {
 	readonly StringWriter screen = new StringWriter();
 	readonly string master = "tests-" + Guid.NewGuid();
 
-	public JobsTests () {
+	public GameTests () {
 		Console.SetOut(screen);
 		Program.Start();
 	}
