@@ -255,6 +255,7 @@ namespace UnityEngine {
 		// A fresh game: no objects, scenes, prefabs, input or network.
 		public static void Reset () {
 			objects.Clear();
+			doomed.Clear();
 			kept.Clear();
 			Application.scenes.Clear();
 			Application.pending = null;
